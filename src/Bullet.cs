@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// A bullet type.
+public class Bullet : Object
+{
+}
