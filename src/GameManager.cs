@@ -161,7 +161,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            int index = GetNextLeveId();
+            int index = GetNextLevelId();
             Building building = buildingSpawn.GetChild(index).GetComponent<Building>();
 
             building.SetEnvMaterial(CurrentEnv.GetEnvMaterials());
@@ -170,7 +170,7 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    int GetNextLeveId()
+    int GetNextLevelId()
     {
         List<int> indexes = new List<int>();
         for (int i = 0; i < buildingSpawn.childCount; i++)
@@ -180,9 +180,9 @@ public class GameManager : MonoBehaviour
 
         // Counts completed passes through all buildings, so each new pass shuffles once more; with
         // 5 children, levels 1-5 shuffle 0 times and levels 6-10 shuffle once.
-        int ShuffleVal = (CurrentLevel - 1) / buildingSpawn.childCount;
+        int shuffleCount = (CurrentLevel - 1) / buildingSpawn.childCount;
         Extentions.ResetRandom();
-        for (int i = 0; i < ShuffleVal; i++)
+        for (int i = 0; i < shuffleCount; i++)
         {
             indexes.Shuffle();
         }
