@@ -143,9 +143,7 @@ public class GameManager : MonoBehaviour
         {
             // Scenery changes every 3 levels and wraps over the children: with 4 environments,
             // level 7 gives 7 / 3 = 2, so index 2.
-            int numberOfLevels = CurrentLevel / 3;
-
-            int index = numberOfLevels % envSpawn.childCount;
+            int index = CurrentLevel / 3 % envSpawn.childCount;
             CurrentEnv = envSpawn.GetChild(index).GetComponent<Enviroment>();
         }
         CurrentEnv.gameObject.SetActive(true);
@@ -298,8 +296,7 @@ public class GameManager : MonoBehaviour
         {
             // Integer ratio of the scores, clamped to 1-3 stars; a zero or negative enemy score is
             // treated as 1. For example, 250 / 100 gives 2 stars.
-            int rawStar = Mathf.Clamp(player.GetScore / (enemy.GetScore <= 0 ? 1 : enemy.GetScore), 1, 3);
-            win.Win(rawStar);
+            win.Win(Mathf.Clamp(player.GetScore / (enemy.GetScore <= 0 ? 1 : enemy.GetScore), 1, 3));
         }
         else
         {
@@ -338,8 +335,7 @@ public class GameManager : MonoBehaviour
             yield break;
         }
         shoot.interactable = !shoot.interactable;
-        var name = shoot.interactable ? player.GetName() : enemy.GetName();
-        message.text = name + "的回合";
+        message.text = (shoot.interactable ? player.GetName() : enemy.GetName()) + "的回合";
         Color startColor = shoot.interactable ? yourColor : enemyColor;
         message.color = startColor;
         message.transform.localScale = Vector3.zero;
