@@ -43,7 +43,7 @@ public static class GameScene
         }
         var buildingSpawn = New<Transform>("buildingSpawn");
         _buildings = new Building[5];
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < _buildings.Length; i++)
         {
             var b = _buildings[i] = New<Building>("building" + i, buildingSpawn);
             b.maxScore = 100 + 50 * i;
